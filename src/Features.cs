@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+class Features
+{
+    internal static Dictionary<string, int> Table = null;
+}
