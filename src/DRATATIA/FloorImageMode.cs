@@ -8,6 +8,6 @@ namespace DRATATIA
 {
     public enum FloorImageMode
     {
-        ImageFile, UseDesktop, FolderImages, Clock, Plugin
+        ImageFile, UseDesktop, FolderImages, Clock, Plugin, SimpleRandom
     };
 }
