@@ -631,7 +631,9 @@ namespace DRATATIA
 				Ball b = balls[i];
 				Vector3 center = b.position;
 				if ( cull_flip ) center.Y = -center.Y;
-				if ( !frustum.checkSphereBounding( center, b.radius, cull_flip ) ) continue;
+				// Frustum builds its side planes from far corners behind the eye, so the offset to
+				// the ball is tested turned round (flip).
+				if ( !frustum.checkSphereBounding( center, b.radius, true ) ) continue;
 
 				Matrix world = Matrix.Scaling( b.radius, cull_flip ? -b.radius : b.radius, b.radius ) * Matrix.Translation( center );
 				if ( isDragonBall ) DrawStars( world, i );

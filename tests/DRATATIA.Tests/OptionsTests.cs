@@ -13,13 +13,14 @@ namespace DRATATIA.Tests
 	public class OptionsTests
 	{
 		/// <summary>
-		/// The dialog as ShowOptions prepares it, before ShowDialog.
+		/// The dialog as ShowOptions prepares and shows it.
 		/// </summary>
 		internal static FormOptions OpenOptions( Config cfg )
 		{
 			FormOptions form = new FormOptions();
 			Assert.True( form.SetConfig( cfg ) );
 			Assert.True( form.InitializeGraphics() );
+			form.Show();
 			return form;
 		}
 
@@ -74,7 +75,6 @@ namespace DRATATIA.Tests
 		public void PresetsSetTheCurrentGemHoverPreviewsAndDraggingATabCopiesIt()
 		{
 			using ( FormOptions form = OpenOptions( new Config() ) ) {
-				form.Show();
 				TabControl tabs = Get<TabControl>( form, "tabControlGems" );
 				tabs.SelectedIndex = 1;
 				GemControl gem = Get<GemControl>( form, "gemControlGem2" );
@@ -151,8 +151,9 @@ namespace DRATATIA.Tests
 				Bitmap thumb = Get<Bitmap>( form, "thumbBmp" );
 				Assert.NotNull( thumb );
 				Assert.NotSame( checker, Field( scene, "floor_texture" ) );
-				Size box = Get<PictureBox>( form, "pictureBoxFloorFolder" ).Size;
-				Assert.True( thumb.Width == box.Width || thumb.Height == box.Height );
+				float aspect = thumb.Width / (float)thumb.Height;
+				Assert.True( Math.Abs( aspect - 2 ) < 0.1f || Math.Abs( aspect - 0.5f ) < 0.1f );
+				Assert.False( Get<Label>( form, "labelFloorFolder" ).Visible );
 			}
 		}
 
@@ -193,6 +194,7 @@ namespace DRATATIA.Tests
 					Assert.Equal( faces[f].ToArgb(), cross.GetPixel( at[f].X * cell + cell / 2, at[f].Y * cell + cell / 2 ).ToArgb() );
 				}
 
+				Get<TabControl>( form, "tabControlBgImage" ).SelectedIndex = 1;
 				TextBox posX = Get<TextBox>( form, "textBoxPosX" );
 				TextBox negX = Get<TextBox>( form, "textBoxNegX" );
 				posX.Text = Picture( "face_a.png", 16, 16, Color.Red );
@@ -227,7 +229,6 @@ namespace DRATATIA.Tests
 		public void PreviewDragsTurnAndCountAndDoubleClickPicksTheNearestGem()
 		{
 			using ( FormOptions form = OpenOptions( new Config() ) ) {
-				form.Show();
 				Call( form, "Render" );
 				Scene scene = Get<Scene>( form, "scene" );
 				PictureBox preview = Get<PictureBox>( form, "pictureBoxPreview" );
