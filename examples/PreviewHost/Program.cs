@@ -21,6 +21,9 @@ static class Program
 		host.Click += delegate { host.Close(); };
 		host.KeyDown += delegate { host.Close(); };
 		host.Show();
+		// Without a window manager TopMost has no effect, so the window raises itself.
+		Timer keepOnTop = new Timer { Interval = 200, Enabled = true };
+		keepOnTop.Tick += delegate { host.BringToFront(); };
 
 		Assembly program = Assembly.Load( "DRATATIA" );
 		program.EntryPoint.Invoke( null, new object[] { new string[] { "/p", host.Handle.ToString() } } );

@@ -69,6 +69,7 @@ namespace DRATATIA
         private Timer timer1;
 
         bool first = true;
+        bool exiting = false;
 
         int distance_cnt = -805306368;
 
@@ -229,6 +230,11 @@ namespace DRATATIA
                 case 0x12://WM_QUIT
                 case 0x10://WM_CLOSE
                 case 0x82://WM_NCDESTROY
+                    // Mono's Application.Exit closes each form with WM_CLOSE, which comes back
+                    // here: the second time the message takes its default course.
+                    if (this.exiting)
+                        break;
+                    this.exiting = true;
                     Application.Exit();
                     return;
                 case 0x47://WM_WINDOWPOSCHANGED

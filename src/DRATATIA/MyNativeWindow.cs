@@ -12,8 +12,11 @@ namespace DRATATIA
 		public MyNativeWindow( IntPtr parent )
 		{
 			CreateParams cp = new CreateParams();
+			cp.Caption = "";
 			cp.Parent = parent;
-			cp.Style = WM_MESSAGE.WS_CHILD | WM_MESSAGE.WS_VISIBLE;
+			// Mono maps (shows) only the windows of its own controls, so there the child stays
+			// hidden; it still goes away with its parent.
+			cp.Style = WM_MESSAGE.WS_CHILD | ( Type.GetType( "Mono.Runtime" ) == null ? WM_MESSAGE.WS_VISIBLE : 0 );
 			this.CreateHandle( cp );
 		}
 
