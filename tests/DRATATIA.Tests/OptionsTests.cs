@@ -30,20 +30,32 @@ namespace DRATATIA.Tests
 		}
 
 		/// <summary>
-		/// Runs FormMain.ShowOptions; once the dialog is up, act is done on it.
+		/// Runs FormMain.ShowOptions on a thread of its own; once the dialog is up, act is done on it.
 		/// </summary>
 		static void ShowOptions( Action<FormOptions> act )
 		{
-			Timer timer = new Timer { Interval = 300 };
-			timer.Tick += delegate {
-				FormOptions form = Application.OpenForms.OfType<FormOptions>().FirstOrDefault();
-				if ( form == null || !form.Visible ) return;
-				timer.Stop();
-				act( form );
-			};
-			timer.Start();
-			typeof( FormMain ).GetMethod( "ShowOptions", BindingFlags.Static | BindingFlags.NonPublic ).Invoke( null, null );
-			timer.Dispose();
+			Exception failure = null;
+			System.Threading.Thread thread = new System.Threading.Thread( () => {
+				Timer timer = new Timer { Interval = 300 };
+				timer.Tick += delegate {
+					FormOptions form = Application.OpenForms.OfType<FormOptions>().FirstOrDefault();
+					if ( form == null || !form.Visible ) return;
+					timer.Stop();
+					try {
+						act( form );
+					} catch ( Exception e ) {
+						failure = e;
+						form.Close();
+					}
+				};
+				timer.Start();
+				typeof( FormMain ).GetMethod( "ShowOptions", BindingFlags.Static | BindingFlags.NonPublic ).Invoke( null, null );
+				timer.Dispose();
+			} );
+			thread.SetApartmentState( System.Threading.ApartmentState.STA );
+			thread.Start();
+			thread.Join();
+			if ( failure != null ) throw failure;
 		}
 
 		[Fact]
