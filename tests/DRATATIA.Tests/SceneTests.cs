@@ -17,6 +17,11 @@ namespace DRATATIA.Tests
 			return o.GetType().GetField( name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public ).GetValue( o );
 		}
 
+		internal static void SetField( object o, string name, object value )
+		{
+			o.GetType().GetField( name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public ).SetValue( o, value );
+		}
+
 		internal static object Call( object o, string name, params object[] args )
 		{
 			return o.GetType().GetMethod( name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public ).Invoke( o, args );

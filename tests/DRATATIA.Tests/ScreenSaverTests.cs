@@ -75,6 +75,35 @@ namespace DRATATIA.Tests
 		}
 
 		[Fact]
+		public void ScreenSaverEndsWhenItLosesTheFocus()
+		{
+			using ( FormMain form = Start( new Config() ) ) {
+				Assert.True( form.Created );
+				using ( Form other = new Form() ) {
+					other.Show();
+					other.Activate();
+					Frames( form, 3 );
+				}
+				Assert.False( form.Created );
+			}
+		}
+
+		[Fact]
+		public void DeviceResetRebuildsTheSceneAndTheFramesGoOn()
+		{
+			using ( FormMain form = Start( new Config { ball_count = new int[] { 1, 1, 1, 1 } } ) ) {
+				Scene scene = Scene0( form );
+				scene.SetBallPosition( 0, new Vector3( 1, 2, 3 ) );
+				scene.device.Reset( scene.presentParams );
+				Assert.Equal( 4, scene.GetBallCount() );
+				Assert.Equal( 1000f, scene.GetBallPosition( 0 ).Y );
+				Frames( form, 2 );
+				Assert.True( form.Created );
+				Assert.Contains( scene.device.DrawCalls, d => d.Texture == scene.back_frame_buffer );
+			}
+		}
+
+		[Fact]
 		public void LeftDragTurnsTheCameraAndFlingsIt()
 		{
 			using ( FormMain form = Start( new Config() ) ) {
@@ -152,10 +181,10 @@ namespace DRATATIA.Tests
 				Scene scene = Scene0( form );
 				object checker = Field( scene, "floor_texture" );
 				// After the opening fade, with the interval (3 s) gone by.
-				typeof( FormMain ).GetField( "opening_fade", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic ).SetValue( form, 1f );
+				SetField( form, "opening_fade", 1f );
 				Frames( form, 5 );
 				Assert.Same( checker, Field( scene, "floor_texture" ) );
-				typeof( FormMain ).GetField( "last_image_tick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic ).SetValue( form, (uint)Environment.TickCount - 4000 );
+				SetField( form, "last_image_tick", (uint)Environment.TickCount - 4000 );
 				DateTime end = DateTime.Now.AddSeconds( 10 );
 				while ( Field( scene, "floor_texture" ) == checker && DateTime.Now < end ) Frames( form, 1 );
 				Texture floor = (Texture)Field( scene, "floor_texture" );
@@ -191,7 +220,8 @@ namespace DRATATIA.Tests
 				Touch( touch, "Touchup", 1, 340, 300, 100 );
 				Touch( touch, "Touchup", 2, 440, 300, 100 );
 
-				// A flick through the gem nearest the middle of the screen.
+				// A flick through the gem nearest the middle of the screen, the drag's spin stopped.
+				SetField( form, "rotate_speed", 0f );
 				int gem = 0;
 				PointF at = PointF.Empty;
 				float best = float.MaxValue;
@@ -202,8 +232,8 @@ namespace DRATATIA.Tests
 					if ( h.Z > camera.nearZ && d < best ) { best = d; gem = i; at = p; }
 				}
 				Touch( touch, "Touchdown", 3, 0, 0, 0 );
-				Touch( touch, "TouchMove", 3, (int)at.X - 60, (int)at.Y, 1000 );
-				Touch( touch, "TouchMove", 3, (int)at.X + 60, (int)at.Y, 1100 );
+				Touch( touch, "TouchMove", 3, (int)at.X - 200, (int)at.Y, 1000 );
+				Touch( touch, "TouchMove", 3, (int)at.X + 200, (int)at.Y, 1100 );
 				Touch( touch, "Touchup", 3, 0, 0, 1100 );
 				Frames( form, 1 );
 				Assert.True( scene.GetBall( gem ).velocity.Length() > 0, "flick" );
