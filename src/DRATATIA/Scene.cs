@@ -640,6 +640,8 @@ namespace DRATATIA
 				device.Transform.World = world;
 				DrawBall( b );
 			}
+			device.TextureState[0].TextureCoordinateIndex = (int)TextureCoordinateIndex.PassThru;
+			device.TextureState[0].TextureTransform = TextureTransform.Disable;
 		}
 
 		void DrawBall( Ball b )
@@ -739,14 +741,7 @@ namespace DRATATIA
 					v[i * 6 + k] = new CustomVertex.TransformedColoredTextured( new Vector4( left + cx * size, y + cy * size, 0.5f, 1 ), c, u + cx / 16f, t + cy / 16f );
 				}
 			}
-			device.RenderState.ZBufferEnable = false;
-			device.RenderState.Lighting = false;
-			device.RenderState.CullMode = Cull.None;
-			device.RenderState.AlphaBlendEnable = true;
-			device.RenderState.SourceBlend = Blend.SourceAlpha;
-			device.RenderState.DestinationBlend = Blend.InvSourceAlpha;
-			device.VertexFormat = CustomVertex.TransformedColoredTextured.Format;
-			device.SetTexture( 0, font_texture );
+			SetOverlayStates( CustomVertex.TransformedColoredTextured.Format, font_texture );
 			device.TextureState[0].ColorOperation = TextureOperation.Modulate;
 			device.TextureState[0].ColorArgument1 = TextureArgument.TextureColor;
 			device.TextureState[0].ColorArgument2 = TextureArgument.Diffuse;
@@ -754,6 +749,21 @@ namespace DRATATIA
 			device.TextureState[0].AlphaArgument1 = TextureArgument.TextureColor;
 			device.TextureState[0].AlphaArgument2 = TextureArgument.Diffuse;
 			device.DrawUserPrimitives( PrimitiveType.TriangleList, text.Length * 2, v );
+		}
+
+		/// <summary>
+		/// The states the overlays share: no depth, no light, alpha-blended.
+		/// </summary>
+		void SetOverlayStates( VertexFormats format, BaseTexture texture )
+		{
+			device.RenderState.ZBufferEnable = false;
+			device.RenderState.Lighting = false;
+			device.RenderState.CullMode = Cull.None;
+			device.RenderState.AlphaBlendEnable = true;
+			device.RenderState.SourceBlend = Blend.SourceAlpha;
+			device.RenderState.DestinationBlend = Blend.InvSourceAlpha;
+			device.VertexFormat = format;
+			device.SetTexture( 0, texture );
 		}
 
 		/// <summary>
@@ -765,14 +775,7 @@ namespace DRATATIA
 			device.Transform.World = Matrix.Identity;
 			device.Transform.View = Matrix.Identity;
 			device.Transform.Projection = Matrix.OrthoOffCenterLH( 0, clientSize.Width, clientSize.Height, 0, -1, 1 );
-			device.RenderState.ZBufferEnable = false;
-			device.RenderState.Lighting = false;
-			device.RenderState.CullMode = Cull.None;
-			device.RenderState.AlphaBlendEnable = true;
-			device.RenderState.SourceBlend = Blend.SourceAlpha;
-			device.RenderState.DestinationBlend = Blend.InvSourceAlpha;
-			device.VertexFormat = CustomVertex.PositionColored.Format;
-			device.SetTexture( 0, null );
+			SetOverlayStates( CustomVertex.PositionColored.Format, null );
 			device.TextureState[0].ColorOperation = TextureOperation.SelectArg1;
 			device.TextureState[0].ColorArgument1 = TextureArgument.Diffuse;
 			device.TextureState[0].AlphaOperation = TextureOperation.SelectArg1;

@@ -59,7 +59,6 @@ namespace Microsoft.DirectX.Direct3D
         {
             ColorOperation = stage == 0 ? TextureOperation.Modulate : TextureOperation.Disable;
             AlphaOperation = stage == 0 ? TextureOperation.SelectArg1 : TextureOperation.Disable;
-            ColorArgument0 = AlphaArgument0 = TextureArgument.Current;
             ColorArgument1 = AlphaArgument1 = TextureArgument.TextureColor;
             ColorArgument2 = AlphaArgument2 = TextureArgument.Current;
             TextureCoordinateIndex = stage;
@@ -68,10 +67,8 @@ namespace Microsoft.DirectX.Direct3D
 
         public TextureOperation ColorOperation { get; set; }
         public TextureOperation AlphaOperation { get; set; }
-        public TextureArgument ColorArgument0 { get; set; }
         public TextureArgument ColorArgument1 { get; set; }
         public TextureArgument ColorArgument2 { get; set; }
-        public TextureArgument AlphaArgument0 { get; set; }
         public TextureArgument AlphaArgument1 { get; set; }
         public TextureArgument AlphaArgument2 { get; set; }
         public int TextureCoordinateIndex { get; set; }
