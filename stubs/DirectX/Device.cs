@@ -1,9 +1,11 @@
 // Stand-in for Managed DirectX 1.1 (Microsoft.DirectX / Microsoft.DirectX.Direct3D), written for
 // this project; it draws nothing. The device keeps the state it is given and a list of the draw
-// calls since BeginScene; Present shows nothing and never fails.
+// calls since BeginScene; Present shows nothing, never fails and keeps a 60 Hz pace.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace Microsoft.DirectX.Direct3D
@@ -39,6 +41,7 @@ namespace Microsoft.DirectX.Direct3D
         readonly Control renderWindow;
         readonly Surface[] renderTargets = new Surface[4];
         readonly BaseTexture[] textures = new BaseTexture[Stages];
+        readonly Stopwatch sincePresent = new Stopwatch();
 
         public Device(int adapter, DeviceType deviceType, Control renderWindow, CreateFlags behaviorFlags,
             params PresentParameters[] presentationParameters)
@@ -94,7 +97,16 @@ namespace Microsoft.DirectX.Direct3D
 
         public void EndScene() { }
 
-        public void Present() { }
+        /// <summary>
+        /// Shows nothing. Like a device with the default presentation interval on a 60 Hz display,
+        /// it waits until 1/60 s has passed since this device's previous Present.
+        /// </summary>
+        public void Present()
+        {
+            TimeSpan left = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60) - sincePresent.Elapsed;
+            if (sincePresent.IsRunning && left > TimeSpan.Zero) Thread.Sleep(left);
+            sincePresent.Restart();
+        }
 
         public void Clear(ClearFlags flags, Color color, float zdepth, int stencil) { }
 

@@ -52,7 +52,6 @@ namespace DRATATIA.Tests
 			for ( int i = 0; i < n && form.Created; i++ ) {
 				Call( form, "Render" );
 				Application.DoEvents();
-				Thread.Sleep( 20 );
 			}
 		}
 
@@ -111,13 +110,19 @@ namespace DRATATIA.Tests
 				int ry = camera.ry, rx = camera.rx;
 				Xdo( "mousemove 400 400 mousedown 1" );
 				Frames( form, 3 );
-				Xdo( "mousemove 500 420" );
-				Frames( form, 3 );
+				// 25 px a frame, frame after frame, as a steady drag; the release is taken in
+				// before the next frame, so the fling follows the last four frames alone.
+				for ( int i = 1; i <= 4; i++ ) {
+					Cursor.Position = new Point( 400 + 25 * i, 400 + 5 * i );
+					Frames( form, 1 );
+				}
 				Xdo( "mouseup 1" );
+				Application.DoEvents();
 				Frames( form, 1 );
 				Assert.True( camera.ry - ry >= 100 * 10 * 65536 );
 				Assert.True( camera.rx > rx );
-				Assert.True( (float)Field( form, "rotate_speed" ) > 2 );
+				// 100 px over four frames of 1/60 s: about 14, finite.
+				Assert.InRange( (float)Field( form, "rotate_speed" ), 2f, 20f );
 			}
 		}
 
