@@ -52,6 +52,7 @@ namespace DRATATIA
 			GDI32.BitBlt( hDCImage, 0, 0, image.Width, image.Height, hDCScreen, screen.Bounds.Left, screen.Bounds.Top, GDI32.SRCCOPY );
 			// The image HDC must be released before the Bitmap is used again by GDI+.
 			graphics.ReleaseHdc( hDCImage );
+			graphics.Dispose();
 			USER32.ReleaseDC( hWnd, hDCScreen );
 			return image;
 		}
@@ -276,11 +277,12 @@ namespace DRATATIA
 			try {
 				XmlSerializer serializer;
 				serializer = new XmlSerializer( typeof( Config ) ); 
-				FileStream fs = new FileStream( get_config_name(), FileMode.Create, FileAccess.Write );
-				serializer.Serialize( fs, this );
-				fs.Close();
-			} catch ( Exception ) {
-				// Save failures are ignored, so settings may be lost with no report.
+				using ( FileStream fs = new FileStream( get_config_name(), FileMode.Create, FileAccess.Write ) ) {
+					serializer.Serialize( fs, this );
+				}
+			} catch ( Exception e ) {
+				// A save failure is told, so lost settings are not taken for saved.
+				MessageBox.Show( "設定の保存に失敗しました。\n" + e.Message, FormMain.appTitle );
 				return;
 			}
 		}
@@ -291,9 +293,9 @@ namespace DRATATIA
 			try {
 				XmlSerializer serializer;
 				serializer = new XmlSerializer( typeof( Config ) ); 
-				FileStream fs = new FileStream( get_config_name(), FileMode.Open, FileAccess.Read );
-				config = (Config)serializer.Deserialize( fs );
-				fs.Close();
+				using ( FileStream fs = new FileStream( get_config_name(), FileMode.Open, FileAccess.Read ) ) {
+					config = (Config)serializer.Deserialize( fs );
+				}
 			} catch ( Exception ) {
 			}
 			// A missing, unreadable or malformed file falls back to defaults.

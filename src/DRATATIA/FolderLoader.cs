@@ -74,6 +74,12 @@ namespace DRATATIA
 			}
 		}
 
+		static void Release(List<Texture> textures, Bitmap bitmap)
+		{
+			foreach (Texture t in textures) { t.Dispose(); }
+			if (bitmap != null) { bitmap.Dispose(); }
+		}
+
 		void SearchFiles(String folder, String searchPattern)
 		{
 			String[] fs = Directory.GetFiles(folder, searchPattern);
@@ -169,6 +175,9 @@ namespace DRATATIA
 
 									Thread.Sleep(100);
 								}
+								// A stop request leaves the picture unqueued: its textures and
+								// thumbnail are released here.
+								if (textures != null) { Release(textures, bmp); }
 							}
 						}
 					}
@@ -187,7 +196,8 @@ namespace DRATATIA
 
 				foreach (String d in ds)
 				{
-					SearchFiles(d, searchPattern);
+					// A subfolder that can't be listed is passed over, as a file that can't be read is.
+					try { SearchFiles(d, searchPattern); } catch { }
 					if (threadIsExit) { break; }
 				}
 			}
@@ -228,7 +238,8 @@ namespace DRATATIA
 			floorImageMode = FloorImageMode.FolderImages;
 			floorImageFolderName = folderName;
 			// The queue is emptied only after the old thread has been joined, so no stale picture
-			// can arrive afterwards.
+			// can arrive afterwards. Pictures still queued are released.
+			foreach (LoadedTexture lt in folderTextureQueue) { Release(lt.textures, lt.bitmap); }
 			folderTextureQueue.Clear();
 			threadIsExit = false;
 

@@ -14,7 +14,7 @@ namespace DRATATIA
 {
     public class FormMain : Form
     {
-        static string appTitle = "Lorvovel's Gems Screensaver";
+        internal static string appTitle = "Lorvovel's Gems Screensaver";
 
         private struct MouseInfo
         {
@@ -211,8 +211,11 @@ namespace DRATATIA
         {
             if (this.parentWindow == IntPtr.Zero)
                 return;
-            // Each resize makes a new Graphics and Bitmap without disposing the old ones; only the
-            // last pg is disposed.
+            // Each resize makes a new Graphics and Bitmap and disposes the old ones.
+            if (this.pg != null)
+                this.pg.Dispose();
+            if (this.preview_image != null)
+                this.preview_image.Dispose();
             this.pg = Graphics.FromHwnd(this.parentWindow);
             using (Stream s = Assembly.GetExecutingAssembly().GetManifestResourceStream("ZENRADEX.Content.preview.png"))
             {
@@ -1026,10 +1029,11 @@ namespace DRATATIA
                                         // milliseconds into the same per-tick unit that the
                                         // auto-rotate step multiplies back. Releasing the button
                                         // then keeps spinning at the drag speed and decays toward
-                                        // the auto value. If tick2 is 0 (a drag on the first
-                                        // frame, where d_tick is 0), the float division yields
-                                        // Infinity or NaN.
-                                        this.rotate_speed = mdx * 10 * 1000f * 60 / tick2 / 65536;
+                                        // the auto value. While tick2 is 0 (a drag on the first
+                                        // frame, where d_tick is 0) no time has passed to measure
+                                        // a speed over, so the last speed stays.
+                                        if (tick2 > 0)
+                                            this.rotate_speed = mdx * 10 * 1000f * 30 / tick2 / 65536;
                                     }
                                     else if (rBtn)
                                     {
@@ -1086,7 +1090,7 @@ namespace DRATATIA
                                     // bits cycle once every 60 seconds. The int addition wraps on
                                     // purpose, and the wrap is invisible because only those 16
                                     // bits are used below.
-                                    if (isAutoRatate)
+                                    if (isAutoRatate && sceneIndex == 0)
                                         this.distance_cnt += (int)(d_tick * 65536.0f * 65536 / 1000 / 60);
 
                                     // The distance swings smoothly between 42500 and 57500 over
@@ -1103,16 +1107,18 @@ namespace DRATATIA
                                             {
                                                 if (isAutoRatate)
                                                 {
-                                                    if (isAutoRatate)
+                                                    if (isAutoRatate && sceneIndex == 0)
                                                     {
                                                         // The speed eases toward 0.01 / (1 - 0.99) = 1.0
                                                         // with time constant of about 100 frames, so a flung
                                                         // spin blends back into the steady auto-rotation
-                                                        // instead of snapping. The else branch cannot run
-                                                        // here because isAutoRatate is already true.
+                                                        // instead of snapping. It steps once a frame, on the
+                                                        // first scene, so every monitor turns alike. The else
+                                                        // branch cannot run here because isAutoRatate is
+                                                        // already true.
                                                         this.rotate_speed = 0.01f + rotate_speed * 0.99f;
                                                     }
-                                                    else
+                                                    else if (!isAutoRatate && sceneIndex == 0)
                                                     {
                                                         this.rotate_speed *= 0.95f;
                                                     }
@@ -1125,11 +1131,11 @@ namespace DRATATIA
                                             }
                                             else if (!lBtn)
                                             {
-                                                if (isAutoRatate)
+                                                if (isAutoRatate && sceneIndex == 0)
                                                 {
                                                     this.rotate_speed = 0.01f + rotate_speed * 0.99f;
                                                 }
-                                                else
+                                                else if (!isAutoRatate && sceneIndex == 0)
                                                 {
                                                     this.rotate_speed *= 0.95f;
                                                 }

@@ -2614,6 +2614,9 @@ namespace DRATATIA
 			int idx = int.Parse((string)((TextBox)sender).Tag);
 			// The Tag gives the face index 0–5 shared by all three face arrays.
 			toolTip1.SetToolTip(SixImagePictureBoxList[idx], SixImageTextBoxList[idx].Text);
+			if ( SixImagePictureBoxList[idx].Image != null) {
+				SixImagePictureBoxList[idx].Image.Dispose();
+			}
 			SixImagePictureBoxList[idx].Image = null;
 			SixImageLabelList[idx].Visible = true;
 			try {
@@ -2743,7 +2746,7 @@ namespace DRATATIA
 				camera.ry += (int)(delta.X *50f) << 16;
 				// The drag rate is converted to the idle-spin units, so releasing the button
 				// continues at the flick speed.
-				rotate_speed = (delta.X*50f*1000*60/dt)/65536f;
+				rotate_speed = (delta.X*50f*1000*30/dt)/65536f;
 				int new_pitch = trackBarPitch.Value;
 				// 50 angle units per pixel, converted to hundredths of a degree. The clamp matches
 				// the track bar's 2000–16000 range.

@@ -106,6 +106,17 @@ namespace DRATATIA.Tests
 		public void LeftDragTurnsTheCameraAndFlingsIt()
 		{
 			using ( FormMain form = Start( new Config() ) ) {
+				// Down on a frame with no time gone by (the first) and up before the next: no speed
+				// can be measured there, and the spin stays finite.
+				SetField( form, "first", true );
+				Xdo( "mousemove 400 400 mousedown 1" );
+				for ( int i = 0; i < 100 && Control.MouseButtons != MouseButtons.Left; i++ ) { Application.DoEvents(); Thread.Sleep( 10 ); }
+				Frames( form, 1 );
+				Xdo( "mouseup 1" );
+				for ( int i = 0; i < 100 && Control.MouseButtons != MouseButtons.None; i++ ) { Application.DoEvents(); Thread.Sleep( 10 ); }
+				Frames( form, 1 );
+				Assert.InRange( (float)Field( form, "rotate_speed" ), 0f, 20f );
+
 				Camera camera = Scene0( form ).camera;
 				int ry = camera.ry, rx = camera.rx;
 				Xdo( "mousemove 400 400 mousedown 1" );
@@ -121,7 +132,7 @@ namespace DRATATIA.Tests
 				Frames( form, 1 );
 				Assert.True( camera.ry - ry >= 100 * 10 * 65536 );
 				Assert.True( camera.rx > rx );
-				// 100 px over four frames of 1/60 s: about 14, finite.
+				// 100 px over four frames of 1/60 s: about 7, finite.
 				Assert.InRange( (float)Field( form, "rotate_speed" ), 2f, 20f );
 			}
 		}
