@@ -1,5 +1,5 @@
 /* Stand-in for the Win32 user32 GetDC/ReleaseDC and gdi32 BitBlt that ScreenCapture
- * (src/DRATATIA/DRATATIA2.cs) P/Invokes, for Mono on X11, which has neither. DRATATIA.exe.config
+ * (src/DRATATIA/ScreenCapture.cs) P/Invokes, for Mono on X11, which has neither. DRATATIA.exe.config
  * maps user32.dll and gdi32.dll here.
  *   GetDC(NULL)      opens the X display; the "screen DC" is the Display*.
  *   BitBlt           copies root-window pixels (XGetImage) into the GDI+ graphics whose "HDC"
