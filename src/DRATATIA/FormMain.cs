@@ -75,7 +75,7 @@ namespace DRATATIA
 
         float cameraTargetHeight = -1000;
 
-        bool isAutoRatate = true;
+        bool isAutoRotate = true;
 
         Queue<MouseInfo> mouseInfo = new Queue<MouseInfo>();
 
@@ -536,7 +536,7 @@ namespace DRATATIA
                 {
                     Random rd = new Random();
                     int ballCount = scene.GetBallCount();
-                    int[] ordBallGet = new int[ballCount];
+                    int[] ballKind = new int[ballCount];
                     {
                         // Ball kinds are assigned in blocks by the cfg.ball_count prefix sums, and
                         // anything past the first three counts is kind 3. Example: counts
@@ -551,7 +551,7 @@ namespace DRATATIA
                             else if (i < cfg.ball_count[0] + cfg.ball_count[1] + cfg.ball_count[2])
                                 r = 2;
 
-                            ordBallGet[i] = r;
+                            ballKind[i] = r;
                         }
 
                         // The shuffle swaps with any index, not only later ones, so the order is
@@ -559,16 +559,16 @@ namespace DRATATIA
                         for (int i = 0; i < ballCount; i++)
                         {
                             int n = rd.Next(ballCount);
-                            int tmp = ordBallGet[i];
-                            ordBallGet[i] = ordBallGet[n];
-                            ordBallGet[n] = tmp;
+                            int tmp = ballKind[i];
+                            ballKind[i] = ballKind[n];
+                            ballKind[n] = tmp;
                         }
                     }
 
 
                     for (int i = 0; i < ballCount; i++)
                     {
-                        BallInfo cb = this.cfg.ball_info[ordBallGet[i]];
+                        BallInfo cb = this.cfg.ball_info[ballKind[i]];
                         Color color = cb.color.GetColor();
                         Color specular = cb.specular.GetColor();
                         scene.SetBall(
@@ -768,7 +768,7 @@ namespace DRATATIA
 
                                 cameraControlTick = 3000;
 
-                                bool pitch = false;
+                                bool pinch = false;
 
                                 foreach (Scene scene in scenes)
                                 {
@@ -808,8 +808,8 @@ namespace DRATATIA
                                         {
                                             if (stroke.doneCount != 0 && stroke.Count != stroke.doneCount)
                                             {
-                                                int a1 = stroke[stroke.Count - 1].position.X - stroke[stroke.doneCount - 1].position.X;
-                                                int b1 = stroke[stroke.Count - 1].position.Y - stroke[stroke.doneCount - 1].position.Y;
+                                                int dx = stroke[stroke.Count - 1].position.X - stroke[stroke.doneCount - 1].position.X;
+                                                int dy = stroke[stroke.Count - 1].position.Y - stroke[stroke.doneCount - 1].position.Y;
 
                                                 // The two-finger gesture is a pinch when one
                                                 // finger's new motion points against the strongest
@@ -818,10 +818,10 @@ namespace DRATATIA
                                                 // a parallel drag that rotates the camera.
                                                 if (Math.Abs(ax) > 2 || Math.Abs(ay) > 2)
                                                 {
-                                                    int ss = ax * a1 + ay * b1;
+                                                    int ss = ax * dx + ay * dy;
                                                     if (ss < 0)
                                                     {
-                                                        pitch = true;
+                                                        pinch = true;
                                                     }
                                                 }
 
@@ -833,24 +833,24 @@ namespace DRATATIA
                                                 // closing. That sign becomes the zoom direction, and
                                                 // the pinch magnitude is the largest per-axis
                                                 // motion.
-                                                int s = x * a1 + y * b1;
+                                                int s = x * dx + y * dy;
                                                 if (Math.Abs(s) > Math.Abs(aw))
                                                 {
                                                     aw = s;
                                                 }
 
-                                                if (Math.Abs(a1) > Math.Abs(ax))
+                                                if (Math.Abs(dx) > Math.Abs(ax))
                                                 {
-                                                    ax = a1;
+                                                    ax = dx;
                                                 }
-                                                if (Math.Abs(b1) > Math.Abs(ay))
+                                                if (Math.Abs(dy) > Math.Abs(ay))
                                                 {
-                                                    ay = b1;
+                                                    ay = dy;
                                                 }
                                                 stroke.doneCount = stroke.Count;
                                             }
                                         }
-                                        if (!pitch)
+                                        if (!pinch)
                                         {
                                             totalDeltaX += ax;
                                             totalDeltaY += ay;
@@ -896,15 +896,15 @@ namespace DRATATIA
                             // The hit boxes are computed every frame from the primary screen.
                             // Their bounds are half-open, like the drawing positions that reuse
                             // them.
-                            Vector2 profSize = new Vector2(64, 32);
-                            Vector2 profLoc = new Vector2();
-                            profLoc.X = Screen.PrimaryScreen.Bounds.Right - profSize.X - 8;
-                            profLoc.Y = Screen.PrimaryScreen.Bounds.Bottom - profSize.Y - 8;
-                            bool inProfile = false;
-                            if (cp.X >= profLoc.X && cp.X < profLoc.X + profSize.X
-                                    && cp.Y >= profLoc.Y && cp.Y < profLoc.Y + profSize.Y)
+                            Vector2 quitSize = new Vector2(64, 32);
+                            Vector2 quitLoc = new Vector2();
+                            quitLoc.X = Screen.PrimaryScreen.Bounds.Right - quitSize.X - 8;
+                            quitLoc.Y = Screen.PrimaryScreen.Bounds.Bottom - quitSize.Y - 8;
+                            bool inQuit = false;
+                            if (cp.X >= quitLoc.X && cp.X < quitLoc.X + quitSize.X
+                                    && cp.Y >= quitLoc.Y && cp.Y < quitLoc.Y + quitSize.Y)
                             {
-                                inProfile = true;
+                                inQuit = true;
                             }
 
                             Vector2 changeSize = new Vector2(48, 48);
@@ -938,7 +938,7 @@ namespace DRATATIA
                             if (!isTouch && !cfg.desktop_camera && (this.lastMouseButtons & MouseButtons.Left) == 0
                                     && (Control.MouseButtons & MouseButtons.Left) != 0)
                             {
-                                if (inProfile)
+                                if (inQuit)
                                 {
                                     Cursor.Show();
                                     Application.Exit();
@@ -947,7 +947,7 @@ namespace DRATATIA
 
                                 if (inChange)
                                 {
-                                    isAutoRatate = !isAutoRatate;
+                                    isAutoRotate = !isAutoRotate;
                                 }
 
                                 if (inFps)
@@ -1018,22 +1018,22 @@ namespace DRATATIA
                                         mouseInfo.Enqueue(new MouseInfo(mdx, d_tick));
 
                                         mdx = 0;
-                                        int tick2 = 0;
+                                        int totalTick = 0;
                                         foreach (MouseInfo mi in mouseInfo)
                                         {
                                             mdx += mi.mdx;
-                                            tick2 += mi.tick;
+                                            totalTick += mi.tick;
                                         }
 
                                         // This turns the summed drag pixels over the summed
                                         // milliseconds into the same per-tick unit that the
                                         // auto-rotate step multiplies back. Releasing the button
                                         // then keeps spinning at the drag speed and decays toward
-                                        // the auto value. While tick2 is 0 (a drag on the first
+                                        // the auto value. While totalTick is 0 (a drag on the first
                                         // frame, where d_tick is 0) no time has passed to measure
                                         // a speed over, so the last speed stays.
-                                        if (tick2 > 0)
-                                            this.rotate_speed = mdx * 10 * 1000f * 30 / tick2 / 65536;
+                                        if (totalTick > 0)
+                                            this.rotate_speed = mdx * 10 * 1000f * 30 / totalTick / 65536;
                                     }
                                     else if (rBtn)
                                     {
@@ -1090,7 +1090,7 @@ namespace DRATATIA
                                     // bits cycle once every 60 seconds. The int addition wraps on
                                     // purpose, and the wrap is invisible because only those 16
                                     // bits are used below.
-                                    if (isAutoRatate && sceneIndex == 0)
+                                    if (isAutoRotate && sceneIndex == 0)
                                         this.distance_cnt += (int)(d_tick * 65536.0f * 65536 / 1000 / 60);
 
                                     // The distance swings smoothly between 42500 and 57500 over
@@ -1105,20 +1105,20 @@ namespace DRATATIA
                                         {
                                             if (cameraControlTick == 0)
                                             {
-                                                if (isAutoRatate)
+                                                if (isAutoRotate)
                                                 {
-                                                    if (isAutoRatate && sceneIndex == 0)
+                                                    if (isAutoRotate && sceneIndex == 0)
                                                     {
                                                         // The speed eases toward 0.01 / (1 - 0.99) = 1.0
                                                         // with time constant of about 100 frames, so a flung
                                                         // spin blends back into the steady auto-rotation
                                                         // instead of snapping. It steps once a frame, on the
                                                         // first scene, so every monitor turns alike. The else
-                                                        // branch cannot run here because isAutoRatate is
+                                                        // branch cannot run here because isAutoRotate is
                                                         // already true.
                                                         this.rotate_speed = 0.01f + rotate_speed * 0.99f;
                                                     }
-                                                    else if (!isAutoRatate && sceneIndex == 0)
+                                                    else if (!isAutoRotate && sceneIndex == 0)
                                                     {
                                                         this.rotate_speed *= 0.95f;
                                                     }
@@ -1131,11 +1131,11 @@ namespace DRATATIA
                                             }
                                             else if (!lBtn)
                                             {
-                                                if (isAutoRatate && sceneIndex == 0)
+                                                if (isAutoRotate && sceneIndex == 0)
                                                 {
                                                     this.rotate_speed = 0.01f + rotate_speed * 0.99f;
                                                 }
-                                                else if (!isAutoRatate && sceneIndex == 0)
+                                                else if (!isAutoRotate && sceneIndex == 0)
                                                 {
                                                     this.rotate_speed *= 0.95f;
                                                 }
@@ -1148,21 +1148,19 @@ namespace DRATATIA
                                     {
                                         Screen screen = Screen.AllScreens[scene.screenIndex];
                                         // In one-view mode each monitor shows its own slice of a
-                                        // single virtual frustum covering fullDesktopBounds. min
-                                        // and max here are just the two centers. They are not
-                                        // bounds.
-                                        Point min = FormMain.GetCenterPoint(this.fullDesktopBounds);
-                                        Point max = FormMain.GetCenterPoint(screen.Bounds);
+                                        // single virtual frustum covering fullDesktopBounds.
+                                        Point desktopCenter = FormMain.GetCenterPoint(this.fullDesktopBounds);
+                                        Point screenCenter = FormMain.GetCenterPoint(screen.Bounds);
 
-                                        float h_fov = this.fullDesktopBounds.Width / (float)this.fullDesktopBounds.Height;
+                                        float desktopAspect = this.fullDesktopBounds.Width / (float)this.fullDesktopBounds.Height;
                                         // This is the offset of this screen's center from the
                                         // whole desktop's center, in this screen's NDC units (2 =
                                         // one screen width). Example: on two 1920-wide screens
                                         // side by side, the right screen's center is 960 px right
                                         // of the desktop center, giving mx = 1, so its view slides
                                         // half a screen to the right.
-                                        float mx = (max.X - min.X) * 2f / screen.Bounds.Width;
-                                        float my = (max.Y - min.Y) * 2f / screen.Bounds.Height;
+                                        float mx = (screenCenter.X - desktopCenter.X) * 2f / screen.Bounds.Width;
+                                        float my = (screenCenter.Y - desktopCenter.Y) * 2f / screen.Bounds.Height;
 
                                         // X is negated and Y is not, because screen Y grows
                                         // downward while NDC Y grows upward.
@@ -1170,11 +1168,10 @@ namespace DRATATIA
 
                                         // h_fov in cfg is a horizontal angle. It is converted to
                                         // the vertical angle of the whole desktop through the
-                                        // desktop aspect ratio (the local h_fov variable holds
-                                        // that ratio despite its name). It is then narrowed to
+                                        // desktop aspect ratio. It is then narrowed to
                                         // this screen's height at the same eye distance, so all
                                         // monitors share one projection scale.
-                                        float new_v_fov = (float)Math.Atan(Math.Tan(fov0 / 2) / h_fov) * 2;
+                                        float new_v_fov = (float)Math.Atan(Math.Tan(fov0 / 2) / desktopAspect) * 2;
                                         float distance = this.fullDesktopBounds.Height / 2f / (float)Math.Tan(new_v_fov / 2);
                                         camera.fov = (float)(2 * Math.Atan(screen.Bounds.Height / 2f / distance) * 180 / Math.PI);
 
@@ -1220,7 +1217,7 @@ namespace DRATATIA
                                         }
                                         else
                                         {
-                                            if (isAutoRatate && opening_fade < 1)
+                                            if (isAutoRotate && opening_fade < 1)
                                             {
                                                 // This is the same eased blend as in one-view mode.
                                                 // The camera starts at the top-down "desktop" pose
@@ -1278,8 +1275,8 @@ namespace DRATATIA
                                         Point p0 = flickStroke.GetStrokePoint(flickStroke[flickStroke.Count - 1].time - 100).position;
                                         Flick flick = new Flick(p0, p1);
 
-                                        bool dummyFlick = flick.velocity.Length() == 0;
-                                        if (dummyFlick)
+                                        bool isTap = flick.velocity.Length() == 0;
+                                        if (isTap)
                                         {
                                             if (!cfg.desktop_camera)
                                             {
@@ -1287,8 +1284,8 @@ namespace DRATATIA
                                                 // desktop coordinates, the same as the mouse checks.
                                                 // A tap can therefore hit them only when
                                                 // flick.position is expressed in those coordinates.
-                                                if (flick.position.X >= profLoc.X && flick.position.X < profLoc.X + profSize.X
-                                                        && flick.position.Y >= profLoc.Y && flick.position.Y < profLoc.Y + profSize.Y)
+                                                if (flick.position.X >= quitLoc.X && flick.position.X < quitLoc.X + quitSize.X
+                                                        && flick.position.Y >= quitLoc.Y && flick.position.Y < quitLoc.Y + quitSize.Y)
                                                 {
                                                     Cursor.Show();
                                                     Application.Exit();
@@ -1298,7 +1295,7 @@ namespace DRATATIA
                                                 if (flick.position.X >= changeLoc.X && flick.position.X < changeLoc.X + changeSize.X
                                                         && flick.position.Y >= changeLoc.Y && flick.position.Y < changeLoc.Y + changeSize.Y)
                                                 {
-                                                    isAutoRatate = !isAutoRatate;
+                                                    isAutoRotate = !isAutoRotate;
                                                 }
                                             }
 
@@ -1332,15 +1329,15 @@ namespace DRATATIA
                                                 // offset by the radius at the ball's view depth
                                                 // through projection0 (which has no slide). This
                                                 // gives the scale without this screen's offset.
-                                                Vector4 vv2 = Vector3.Transform(new Vector3(scene.GetBallRadius(j), 0, pos.Z), camera.projection0);
-                                                vv2.X = vv2.X * ((1) / vv2.W);
-                                                float r = vv2.X * 0.5f * forms[scene.screenIndex].Bounds.Width;
+                                                Vector4 radiusPos = Vector3.Transform(new Vector3(scene.GetBallRadius(j), 0, pos.Z), camera.projection0);
+                                                radiusPos.X = radiusPos.X * ((1) / radiusPos.W);
+                                                float r = radiusPos.X * 0.5f * forms[scene.screenIndex].Bounds.Width;
 
                                                 // 20 extra pixels make small or distant balls easier
                                                 // to hit.
                                                 if (isHitCircleAndLine(new Vector2(x, y), r + 20, flick.position, flick.position + flick.velocity))
                                                 {
-                                                    if (dummyFlick)
+                                                    if (isTap)
                                                     {
                                                         Vector3 v = Vector3.TransformNormal(new Vector3(0, 0, 100), Matrix.Invert(camera.view));
                                                         scene.AddBallVelocity(j, v);
@@ -1457,24 +1454,22 @@ namespace DRATATIA
                                                         scene.DrawFont(8, 40, str, System.Drawing.Color.White, 0.5f);
 
                                                         // The rx half-turn range is mapped to signed values
-                                                        // before it is converted to degrees. The label text
-                                                        // swaps the names: "Head" shows the ry value and
-                                                        // "Pitch" shows rx.
-                                                        int head = (camera.rx >> 16) & 0xffff;
-                                                        if (head >= 0x8000)
+                                                        // before it is converted to degrees.
+                                                        int pitch = (camera.rx >> 16) & 0xffff;
+                                                        if (pitch >= 0x8000)
                                                         {
-                                                            head -= 0x10000;
+                                                            pitch -= 0x10000;
                                                         }
 
-                                                        head = head * 360 / 65536;
-                                                        int pitch = ((camera.ry >> 16) & 0xffff) * 360 / 65536;
-                                                        string str3 = "Camera {FOV=" + cfg.h_fov.ToString("f0")
-                                                            + ", Head=" + pitch
-                                                            + ", Pitch=" + head
+                                                        pitch = pitch * 360 / 65536;
+                                                        int head = ((camera.ry >> 16) & 0xffff) * 360 / 65536;
+                                                        string cameraInfo = "Camera {FOV=" + cfg.h_fov.ToString("f0")
+                                                            + ", Head=" + head
+                                                            + ", Pitch=" + pitch
                                                             + ", Height=" + cameraTargetHeight.ToString("f0")
                                                             + "}";
-                                                        scene.DrawFont(10, 74, str3, Color.Black, 0.5f);
-                                                        scene.DrawFont(8, 72, str3, Color.White, 0.5f);
+                                                        scene.DrawFont(10, 74, cameraInfo, Color.Black, 0.5f);
+                                                        scene.DrawFont(8, 72, cameraInfo, Color.White, 0.5f);
                                                     }
                                                 }
 
@@ -1484,11 +1479,11 @@ namespace DRATATIA
                                                     // The font is drawn in the primary device's client
                                                     // space, so the desktop-coordinate hit boxes are
                                                     // shifted by the primary screen's origin.
-                                                    Vector2 loc = (profLoc - new Vector2(Screen.PrimaryScreen.Bounds.Left, Screen.PrimaryScreen.Bounds.Top));
+                                                    Vector2 loc = (quitLoc - new Vector2(Screen.PrimaryScreen.Bounds.Left, Screen.PrimaryScreen.Bounds.Top));
                                                     scene.DrawFont(loc.X + 2, loc.Y + 2, str, Color.Black, 0.5f);
 
                                                     Color fore_col = Color.LightPink;
-                                                    if (inProfile)
+                                                    if (inQuit)
                                                     {
                                                         // (tick << 7) & 0xffff cycles every 512 ms, so the
                                                         // hovered label pulses about twice a second.
@@ -1502,10 +1497,10 @@ namespace DRATATIA
                                                     // This single byte is passed to the byte overload of
                                                     // DrawFont, which draws that glyph code for the
                                                     // auto-rotate state.
-                                                    byte[] strj = new byte[] { (byte)(isAutoRatate ? 0x80 : 0x81) };
+                                                    byte[] rotateIcon = new byte[] { (byte)(isAutoRotate ? 0x80 : 0x81) };
                                                     Vector2 loc = ((changeLoc + new Vector2(8, -8))
                                                         - new Vector2(Screen.PrimaryScreen.Bounds.Left, Screen.PrimaryScreen.Bounds.Top));
-                                                    scene.DrawFont(loc.X + 2, loc.Y + 2, strj, Color.Black, 1.0f);
+                                                    scene.DrawFont(loc.X + 2, loc.Y + 2, rotateIcon, Color.Black, 1.0f);
 
                                                     Color fore_col = Color.FromArgb(192, 255, 128);
                                                     if (inChange)
@@ -1513,7 +1508,7 @@ namespace DRATATIA
                                                         fore_col = CMath.LerpColor(Color.FromArgb(96, 192, 64), fore_col,
                                                             (float)(Math.Sin(2 * Math.PI * ((tick << 7) & 0xffff) / 0x10000) * 0.5 + 0.5));
                                                     }
-                                                    scene.DrawFont(loc.X, loc.Y, strj, fore_col, 1.0f);
+                                                    scene.DrawFont(loc.X, loc.Y, rotateIcon, fore_col, 1.0f);
                                                 }
                                             }
                                         }
@@ -1564,10 +1559,10 @@ namespace DRATATIA
                                 {
                                     if (deviceNotResetCount > 0)
                                     {
-                                        int[] n2ds = new int[scenes.Count];
+                                        int[] resetOrder = new int[scenes.Count];
                                         for (int i = 0; i < scenes.Count; i++)
                                         {
-                                            n2ds[i] = i;
+                                            resetOrder[i] = i;
                                         }
                                         if (deviceNotResetCount == 1)
                                         {
@@ -1576,7 +1571,7 @@ namespace DRATATIA
                                         {
                                             for (int i = 0; i < scenes.Count; i++)
                                             {
-                                                n2ds[i] = scenes.Count - 1 - i;
+                                                resetOrder[i] = scenes.Count - 1 - i;
                                             }
                                         }
                                         else if (deviceNotResetCount >= 3)
@@ -1586,9 +1581,9 @@ namespace DRATATIA
                                             {
                                                 int index = rnd.Next(scenes.Count);
                                                 {
-                                                    int tmp = n2ds[i];
-                                                    n2ds[i] = n2ds[index];
-                                                    n2ds[index] = tmp;
+                                                    int tmp = resetOrder[i];
+                                                    resetOrder[i] = resetOrder[index];
+                                                    resetOrder[index] = tmp;
                                                 }
                                             }
                                         }
@@ -1597,18 +1592,18 @@ namespace DRATATIA
                                         {
                                             // Every scene whose adapter shares a DeviceId with the
                                             // scene that reported the lost device is reset here.
-                                            // n2ds only changes the order: identity on the second
+                                            // resetOrder only changes the order: identity on the second
                                             // failed frame, reversed on the third, shuffled from
                                             // the fourth on. Trying several orders matters when
                                             // more than one device on the same card has to be
                                             // reset before any of them recovers.
-                                            if (scenes[resetDeviceIndex].DeviceId == scenes[n2ds[i]].DeviceId)
+                                            if (scenes[resetDeviceIndex].DeviceId == scenes[resetOrder[i]].DeviceId)
                                             {
-                                                scenes[n2ds[i]].device.Reset(new PresentParameters[] { scenes[n2ds[i]].presentParams });
+                                                scenes[resetOrder[i]].device.Reset(new PresentParameters[] { scenes[resetOrder[i]].presentParams });
                                             }
                                         }
                                     }
-                                    // This counter is never cleared in the code shown, so once any
+                                    // This counter is never cleared, so once any
                                     // device has needed a reset, later losses go straight to the
                                     // reordering logic.
                                     deviceNotResetCount++;

@@ -153,7 +153,7 @@ namespace DRATATIA.Tests
 			using ( FormMain form = Start( new Config() ) ) {
 				Rectangle screen = Screen.PrimaryScreen.Bounds;
 				Click( form, screen.Right - 40, screen.Top + 20 );
-				Assert.False( (bool)Field( form, "isAutoRatate" ) );
+				Assert.False( (bool)Field( form, "isAutoRotate" ) );
 				Click( form, screen.Left + 40, screen.Top + 20 );
 				Assert.False( ( (Config)Field( form, "cfg" ) ).disp_fps );
 				Click( form, screen.Right - 40, screen.Bottom - 20 );
@@ -259,7 +259,7 @@ namespace DRATATIA.Tests
 				Touch( touch, "TouchMove", 4, screen.Right - 40, screen.Top + 20, 2000 );
 				Touch( touch, "Touchup", 4, 0, 0, 2000 );
 				Frames( form, 1 );
-				Assert.False( (bool)Field( form, "isAutoRatate" ) );
+				Assert.False( (bool)Field( form, "isAutoRotate" ) );
 			}
 		}
 
