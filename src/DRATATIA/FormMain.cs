@@ -229,10 +229,10 @@ namespace DRATATIA
         {
             switch (m.Msg)
             {
-                case 0x02://WM_DESTROY
-                case 0x12://WM_QUIT
-                case 0x10://WM_CLOSE
-                case 0x82://WM_NCDESTROY
+                case WM_MESSAGE.WM_DESTROY:
+                case WM_MESSAGE.WM_QUIT:
+                case WM_MESSAGE.WM_CLOSE:
+                case WM_MESSAGE.WM_NCDESTROY:
                     // Mono's Application.Exit closes each form with WM_CLOSE, which comes back
                     // here: the second time the message takes its default course.
                     if (this.exiting)
@@ -240,9 +240,9 @@ namespace DRATATIA
                     this.exiting = true;
                     Application.Exit();
                     return;
-                case 0x47://WM_WINDOWPOSCHANGED
+                case WM_MESSAGE.WM_WINDOWPOSCHANGED:
                     return;
-                case 0x112:
+                case WM_MESSAGE.WM_SYSCOMMAND:
                     // This system command is answered as handled and not passed on.
                     if (m.WParam.ToInt32() == 0xF180)
                     {

@@ -2309,10 +2309,10 @@ namespace DRATATIA
 				}catch (Microsoft.DirectX.Direct3D.DeviceLostException ) {
 					int result;
 					if ( !device.CheckCooperativeLevel( out result)) {
-						if ( result == -2005530520) {	// Microsoft.DirectX.Direct3D.ResultCode.DeviceLost
+						if ( result == (int)ResultCode.DeviceLost) {
 							// デバイスは失われた
 							System.Threading.Thread.Sleep(10);
-						} else if ( result == -2005530519) {	// Microsoft.DirectX.Direct3D.ResultCode.DeviceNotReset
+						} else if ( result == (int)ResultCode.DeviceNotReset) {
 							device.Reset( new PresentParameters[] { this.scene.presentParams});
 						}
 					}
