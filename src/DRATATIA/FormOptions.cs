@@ -2151,12 +2151,12 @@ namespace DRATATIA
 				return;
 			}
 
-			uint last_position = (uint)Environment.TickCount;
+			uint tick = (uint)Environment.TickCount;
 			int elapsed = 0;
 			if ( !first) {
 				// The first frame counts as 0 ms. Unsigned subtraction keeps the difference right
 				// when TickCount wraps.
-				elapsed = (int)(last_position - last_tick);
+				elapsed = (int)(tick - last_tick);
 			}
 			first = false;
 			fps_tick_acc += elapsed;
@@ -2168,14 +2168,14 @@ namespace DRATATIA
 				fps_tick_acc = 0;
 				fps_tick_cnt = 0;
 			}
-			last_tick = last_position;
+			last_tick = tick;
 
 			if ( tabControlFloorImage.SelectedTab == tabPageFolder) {
-				uint elapse_image = last_position - last_image_tick;
+				uint elapse_image = tick - last_image_tick;
 				// The interval table is in seconds and is indexed by the combo selection. A
 				// selection of -1 would index out of range.
 				if ( elapse_image > Config.UpdateIntervalFrame[comboBoxUpdateInterval.SelectedIndex] * 1000) {
-					last_image_tick = last_position;
+					last_image_tick = tick;
 					FolderLoader.LoadedTexture lt = folderLoader.Dequeue();
 					if ( lt != null) {
 						// The previous thumbnail is disposed only after a new texture arrives, so
@@ -2195,23 +2195,23 @@ namespace DRATATIA
 			if ( anim_delay_tick < 0) {
 				anim_delay_tick = 0;
 			}
-			Camera view = scene.camera;
+			Camera camera = scene.camera;
 			float hfov = (float)(trackBarHFov.Value * Math.PI / 18000);
 			float aspect = (float)pictureBoxPreview.Height/(float)pictureBoxPreview.Width;
 			// The track bar gives the horizontal angle, and the camera wants the vertical one:
 			// vfov = 2*atan(tan(hfov/2)*h/w). For example, 5000 is 50°, and with a 440x248 preview
 			// it becomes about 29°.
-			view.fov = (float)(Math.Atan( Math.Tan(hfov/2.0)*aspect )*2*180 /Math.PI);
+			camera.fov = (float)(Math.Atan( Math.Tan(hfov/2.0)*aspect )*2*180 /Math.PI);
 			// The look-at point moves 20% of the way toward the selected gem each frame, so
 			// switching gems glides instead of jumping.
-			view.position = view.position*0.8f + scene.GetBallPosition(targetBallIndex) * 0.2f;
+			camera.position = camera.position*0.8f + scene.GetBallPosition(targetBallIndex) * 0.2f;
 			if ( !isDrag) {
 				// Each frame the speed eases back toward 1.0, the fixed point of r = 0.05 + 0.95r.
 				// This lets a flick from a mouse drag decay into the idle spin.
 				rotate_speed = 0.05f + rotate_speed*0.95f;
 				// Yaw uses the same upper-16-bit angle format, so one turn is 65536*65536. The
 				// float product is truncated to int after dividing by 1000 ms and by 30.
-				view.ry += (int)((rotate_speed * elapsed * 65536 * 65536) / 1000 / 30);
+				camera.ry += (int)((rotate_speed * elapsed * 65536 * 65536) / 1000 / 30);
 				// Integer arithmetic is used here. With elapsed = 10 ms the step is 655360/1000/30
 				// = 21 counts.
 				distance_cnt += (elapsed * 65536) / 1000 / 30;
@@ -2219,18 +2219,18 @@ namespace DRATATIA
 
 			// Only the low 16 bits are used, so the counter wraps into one sine period. The
 			// distance swings between 8000 and 12000.
-			view.distance = (float)(10000+2000*Math.Sin( (distance_cnt&0xffff)*2*Math.PI/65536.0));
+			camera.distance = (float)(10000+2000*Math.Sin( (distance_cnt&0xffff)*2*Math.PI/65536.0));
 			// The pitch track bar holds hundredths of a degree and 36000 is a full turn. The angle
 			// is rescaled to 65536 units per turn and moved into the upper 16 bits. For example,
 			// 4500 (45°) gives 4500*65536/36000 = 8192, then 8192 << 16.
-			view.rx = (trackBarPitch.Value * 65536/36000) << 16;
+			camera.rx = (trackBarPitch.Value * 65536/36000) << 16;
 			int width = pictureBoxPreview.Width;
 			int height = pictureBoxPreview.Height;
-			view.aspectRatio = (float)width / (float)height;
-			view.updateProjection();
-			Matrix view_mat = view.get_matrix();
+			camera.aspectRatio = (float)width / (float)height;
+			camera.updateProjection();
+			Matrix view_mat = camera.get_matrix();
 			Matrix inv_view_mat = Matrix.Invert(view_mat);
-			view.view = inv_view_mat;
+			camera.view = inv_view_mat;
 			
 			scene.repeat_count = trackBarRepeatCount.Value;
 			scene.bg_bright = trackBarBgBright.Value/100f;
@@ -2262,7 +2262,7 @@ namespace DRATATIA
 				Surface oldDepth = device.DepthStencilSurface;
 				device.DepthStencilSurface = scene.back_depth_surface;
 				
-				scene.Draw( view, -1);
+				scene.Draw( camera, -1);
 	
 				device.SetRenderTarget( 0, oldRenderTarget);
 				device.DepthStencilSurface = oldDepth;
@@ -2461,7 +2461,7 @@ namespace DRATATIA
 		/// Builds a 4x3 cross-layout thumbnail of a cube map file. Files that are not cube textures
 		/// leave the hint label showing.
 		/// </summary>
-		private void textBoxCubeFile_TextChanged(object sender, System.EventArgs _e) {
+		private void textBoxCubeFile_TextChanged(object sender, System.EventArgs e) {
 			Device device = null;
 			toolTip1.SetToolTip(pictureBoxCubeMap, textBoxCubeFile.Text);
 			if ( pictureBoxCubeMap.Image != null) {
@@ -2787,13 +2787,13 @@ namespace DRATATIA
 			int minIndex = 0;
 			// If no gem projects within 10000 px, gem 0 is chosen.
 			double minLength = 10000;
-			Camera view = scene.camera;
+			Camera camera = scene.camera;
 			for( int i = 0; i < 4; ++ i) {
 				Vector3 pos = scene.GetBallPosition(i);
 				Vector4 pos4 = new Vector4( pos.X, pos.Y, pos.Z, 1);
 				// The gem centre is projected to clip space and then mapped to pixels, with Y
 				// flipped because screen Y grows downward.
-				Matrix proj = view.view*view.projection;
+				Matrix proj = camera.view*camera.projection;
 				Vector4 hpos = Vector4.Transform( pos4, proj);
 				Vector2 point = new Vector2( hpos.X/hpos.W, hpos.Y/hpos.W);
 				
@@ -2922,9 +2922,9 @@ namespace DRATATIA
 
 		private void tabControlGems_DragDrop(object sender, System.Windows.Forms.DragEventArgs e) {
 			if ( e.Data.GetDataPresent( DataFormats.Text)) {
-				int move_index = int.Parse( (string)e.Data.GetData( DataFormats.Text, false));
+				int source_index = int.Parse( (string)e.Data.GetData( DataFormats.Text, false));
 				// A drop outside every tab keeps the source index, which makes the drop a no-op.
-				int drop_index = move_index;
+				int drop_index = source_index;
 				for( int i = 0; i < tabControlGems.TabCount; ++ i) {
 					Rectangle r = tabControlGems.GetTabRect( i);
 					Rectangle pt = new Rectangle( tabControlGems.PointToClient( new Point( e.X, e.Y)), new Size(1, 1));
@@ -2933,11 +2933,11 @@ namespace DRATATIA
 						break;
 					}
 				}
-				if ( move_index == drop_index) {
+				if ( source_index == drop_index) {
 					return;
 				}
 				// Copies the source gem's material onto the target. The source is unchanged.
-				SetBallInfo(drop_index, GetBallInfo(move_index));
+				SetBallInfo(drop_index, GetBallInfo(source_index));
 				tabControlGems.SelectedIndex = drop_index;
 			}
 		}
