@@ -14,15 +14,15 @@ namespace EncryptFile
         public static string EncryptString(string str, string key)
         {
             // Encode para UTF8:
-            byte[] byKey = System.Text.Encoding.UTF8.GetBytes(str);
+            byte[] textBytes = System.Text.Encoding.UTF8.GetBytes(str);
             DESCryptoServiceProvider cryptoProvider = new DESCryptoServiceProvider();
-            byte[] inputByteArray = Encoding.UTF8.GetBytes(key);
-            cryptoProvider.Key = ResizeBytesArray(inputByteArray, cryptoProvider.Key.Length);
-            cryptoProvider.IV = ResizeBytesArray(inputByteArray, cryptoProvider.IV.Length);
+            byte[] keyBytes = Encoding.UTF8.GetBytes(key);
+            cryptoProvider.Key = ResizeBytesArray(keyBytes, cryptoProvider.Key.Length);
+            cryptoProvider.IV = ResizeBytesArray(keyBytes, cryptoProvider.IV.Length);
             MemoryStream ms = new MemoryStream();
             ICryptoTransform ct = cryptoProvider.CreateEncryptor();
             CryptoStream cs = new CryptoStream(ms, ct, CryptoStreamMode.Write);
-            cs.Write(byKey, 0, byKey.Length);
+            cs.Write(textBytes, 0, textBytes.Length);
             cs.FlushFinalBlock();
             byte[] result = ms.ToArray();
             cs.Close();
@@ -37,20 +37,20 @@ namespace EncryptFile
         /// </summary>
         public static string DecryptString(string str, string key)
         {
-            DESCryptoServiceProvider DES = new DESCryptoServiceProvider();
-            byte[] inputByteArray = Encoding.UTF8.GetBytes(key);
-            DES.Key = ResizeBytesArray(inputByteArray, DES.Key.Length);
-            DES.IV = ResizeBytesArray(inputByteArray, DES.IV.Length);
-            byte[] inputByteArray1 = Convert.FromBase64String(str);
-            MemoryStream ms = new MemoryStream(inputByteArray1);
-            ICryptoTransform ct = DES.CreateDecryptor();
+            DESCryptoServiceProvider cryptoProvider = new DESCryptoServiceProvider();
+            byte[] keyBytes = Encoding.UTF8.GetBytes(key);
+            cryptoProvider.Key = ResizeBytesArray(keyBytes, cryptoProvider.Key.Length);
+            cryptoProvider.IV = ResizeBytesArray(keyBytes, cryptoProvider.IV.Length);
+            byte[] encryptedBytes = Convert.FromBase64String(str);
+            MemoryStream ms = new MemoryStream(encryptedBytes);
+            ICryptoTransform ct = cryptoProvider.CreateDecryptor();
             CryptoStream cs = new CryptoStream(ms, ct, CryptoStreamMode.Read);
             StreamReader sr = new StreamReader(cs, Encoding.UTF8);
-            string str1 = sr.ReadToEnd();
+            string result = sr.ReadToEnd();
             sr.Close();
             cs.Close();
             ms.Close();
-            return str1;
+            return result;
         }
         #endregion
 
