@@ -75,8 +75,7 @@ namespace DRATATIA
 			string path = Environment.GetCommandLineArgs()[0];
 			// Settings live beside the executable, taken from argument zero rather than the
 			// working directory.
-			string conf = System.IO.Path.GetDirectoryName( path ) + "\\config.xml";		// exe のディレクトリ。
-			return conf;
+			return System.IO.Path.GetDirectoryName( path ) + "\\config.xml";		// exe のディレクトリ。
 		}
 
 		public void write()

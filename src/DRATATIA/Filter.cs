@@ -98,7 +98,7 @@ namespace DRATATIA
                     v[y*2 + x].Rhw = 1.0f;
                     v[y*2 + x].Tu = x;
                     v[y*2 + x].Tv = y;
-                    v[y*2 + x].Color = (int)Color.White.ToArgb();
+                    v[y*2 + x].Color = Color.White.ToArgb();
                 }
             }
             device.DrawUserPrimitives(PrimitiveType.TriangleStrip, 2, v); 
@@ -123,7 +123,7 @@ namespace DRATATIA
                     v[y*2 + x].Rhw = 1.0f;
                     v[y*2 + x].Tu = x;
                     v[y*2 + x].Tv = y;
-                    v[y*2 + x].Color = (int)((param << 24) | 0x00ffffff);
+                    v[y*2 + x].Color = (param << 24) | 0x00ffffff;
                 }
             }
             device.DrawUserPrimitives(PrimitiveType.TriangleStrip, 2, v);
@@ -221,7 +221,7 @@ namespace DRATATIA
             Surface q0srf = q0.GetSurfaceLevel(0);
             Surface q1srf = q1.GetSurfaceLevel(0);
 
-            int white = unchecked((int)Color.White.ToArgb());
+            int white = Color.White.ToArgb();
             // 192/255 darkens the quarter-size copy before it is squared and summed, which limits
             // how many colours saturate.
             int over  = 192;
@@ -371,7 +371,7 @@ namespace DRATATIA
                     v[y*2 + x].Rhw = 1.0f;
                     v[y*2 + x].Tu = x + 2.0f/width;
                     v[y*2 + x].Tv = y + 2.0f/height;
-                    v[y*2 + x].Color = (int)((param << 24) | 0x00ffffff);
+                    v[y*2 + x].Color = (param << 24) | 0x00ffffff;
                 }
             }
             device.DrawUserPrimitives(PrimitiveType.TriangleStrip, 2, v);
@@ -414,7 +414,7 @@ namespace DRATATIA
                     v[y*2 + x].Rhw = 1.0f;
                     v[y*2 + x].Tu = x;
                     v[y*2 + x].Tv = y;
-                    v[y*2 + x].Color = (int)color;
+                    v[y*2 + x].Color = color;
                 }
             }
 

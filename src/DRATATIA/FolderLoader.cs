@@ -132,8 +132,8 @@ namespace DRATATIA
 								{
 									// Keeps the aspect ratio: a 1600x900 picture in a 200x200 box
 									// is wider, so it becomes 200x112.
-									float reductionRatio = (float)ii.Width / (float)ii.Height;
-									float ratio = (float)floorThumbSize.Width / (float)floorThumbSize.Height;
+									float reductionRatio = (float)ii.Width / ii.Height;
+									float ratio = (float)floorThumbSize.Width / floorThumbSize.Height;
 									Size nSize;
 									if (reductionRatio < ratio)
 									{

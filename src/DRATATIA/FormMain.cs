@@ -173,8 +173,7 @@ namespace DRATATIA
                 }
             }
 
-            string str = System.Text.Encoding.ASCII.GetString(b, 0, length);
-            return str;
+            return System.Text.Encoding.ASCII.GetString(b, 0, length);
         }
 
         private static Point GetCenterPoint(Rectangle r)
@@ -971,12 +970,11 @@ namespace DRATATIA
 
                                 mdx += totalDeltaX;
                                 mdy += totalDeltaY;
-                                int tmp = Math.Max(Math.Abs(mdx), Math.Abs(mdy));
 
                                 // The cursor is hidden after 3 s with no motion, buttons or pinch.
                                 // Any input shows it again and restarts the 3 s camera-overlay
                                 // timer.
-                                if (totalDeltaW == 0 && tmp == 0 && !lBtn && !rBtn && !mBtn)
+                                if (totalDeltaW == 0 && Math.Max(Math.Abs(mdx), Math.Abs(mdy)) == 0 && !lBtn && !rBtn && !mBtn)
                                 {
                                     this.cursorStopTick += d_tick;
                                     if (cursorStopTick > 3000)
@@ -1067,7 +1065,7 @@ namespace DRATATIA
                                 // per-scene changes below (aspect, slide, fov) cannot leak into
                                 // the shared state. Only camera 0 carries rotation from one frame
                                 // to the next.
-                                scenes[i].camera = (Camera)scenes[0].camera.Clone();
+                                scenes[i].camera = scenes[0].camera.Clone();
                             }
 
                             #region camera
@@ -1164,7 +1162,7 @@ namespace DRATATIA
 
                                         // X is negated and Y is not, because screen Y grows
                                         // downward while NDC Y grows upward.
-                                        camera.slide = Matrix.Translation(-mx, (float)my, 0);
+                                        camera.slide = Matrix.Translation(-mx, my, 0);
 
                                         // h_fov in cfg is a horizontal angle. It is converted to
                                         // the vertical angle of the whole desktop through the
@@ -1237,9 +1235,7 @@ namespace DRATATIA
                                     camera.updateProjection();
 
 
-                                    Matrix view = camera.get_matrix();
-                                    Matrix inv = Matrix.Invert(view);
-                                    camera.view = inv;
+                                    camera.view = Matrix.Invert(camera.get_matrix());
 
                                     Device dev = scene.device;
 
@@ -1330,7 +1326,7 @@ namespace DRATATIA
                                                 // through projection0 (which has no slide). This
                                                 // gives the scale without this screen's offset.
                                                 Vector4 radiusPos = Vector3.Transform(new Vector3(scene.GetBallRadius(j), 0, pos.Z), camera.projection0);
-                                                radiusPos.X = radiusPos.X * ((1) / radiusPos.W);
+                                                radiusPos.X = radiusPos.X * (1 / radiusPos.W);
                                                 float r = radiusPos.X * 0.5f * forms[scene.screenIndex].Bounds.Width;
 
                                                 // 20 extra pixels make small or distant balls easier

@@ -1951,15 +1951,14 @@ namespace DRATATIA
 
 		private BallInfo GetBallInfo(int i) {
 			GemControl ctl = GemControlList[i];
-			BallInfo bi = new BallInfo( 
+			return new BallInfo( 
 				IColor.FromColor( ctl.pictureBoxMaterialColor.BackColor),
 				ctl.trackBarDiffuse.Value*0.01f,
 				IColor.FromColor( ctl.pictureBoxSpecular.BackColor),
 				ctl.trackBarSpecularPower.Value,
-				(float)(ctl.trackBarReflect.Value*0.01f),
-				(float)(ctl.trackBarRefract.Value*0.01f),
-				(float)(ctl.trackBarRefractIndex.Value*0.1f) );
-			return bi;
+				ctl.trackBarReflect.Value*0.01f,
+				ctl.trackBarRefract.Value*0.01f,
+				ctl.trackBarRefractIndex.Value*0.1f );
 		}
 		private void SetBallInfo(int i, BallInfo bi) {
 			GemControl ctl = GemControlList[i];
@@ -1976,8 +1975,7 @@ namespace DRATATIA
 		}
 
 		public void WriteConfig() {
-			Config cfg = GetConfig();
-			cfg.write();
+			GetConfig().write();
 		}
 
 		/// <summary>
@@ -2197,7 +2195,7 @@ namespace DRATATIA
 			}
 			Camera camera = scene.camera;
 			float hfov = (float)(trackBarHFov.Value * Math.PI / 18000);
-			float aspect = (float)pictureBoxPreview.Height/(float)pictureBoxPreview.Width;
+			float aspect = (float)pictureBoxPreview.Height/pictureBoxPreview.Width;
 			// The track bar gives the horizontal angle, and the camera wants the vertical one:
 			// vfov = 2*atan(tan(hfov/2)*h/w). For example, 5000 is 50°, and with a 440x248 preview
 			// it becomes about 29°.
@@ -2224,13 +2222,9 @@ namespace DRATATIA
 			// is rescaled to 65536 units per turn and moved into the upper 16 bits. For example,
 			// 4500 (45°) gives 4500*65536/36000 = 8192, then 8192 << 16.
 			camera.rx = (trackBarPitch.Value * 65536/36000) << 16;
-			int width = pictureBoxPreview.Width;
-			int height = pictureBoxPreview.Height;
-			camera.aspectRatio = (float)width / (float)height;
+			camera.aspectRatio = (float)pictureBoxPreview.Width / pictureBoxPreview.Height;
 			camera.updateProjection();
-			Matrix view_mat = camera.get_matrix();
-			Matrix inv_view_mat = Matrix.Invert(view_mat);
-			camera.view = inv_view_mat;
+			camera.view = Matrix.Invert(camera.get_matrix());
 			
 			scene.repeat_count = trackBarRepeatCount.Value;
 			scene.bg_bright = trackBarBgBright.Value/100f;
@@ -2402,7 +2396,7 @@ namespace DRATATIA
 								int b = stm.ReadByte();
 								int g = stm.ReadByte();
 								int r = stm.ReadByte();
-								int a = stm.ReadByte();
+								stm.ReadByte();
 								// The fourth byte is ignored and the bitmap is opaque.
 								bmp.SetPixel( x, y, Color.FromArgb(r, g, b));
 							}
@@ -2438,8 +2432,8 @@ namespace DRATATIA
 					}
 				}
 				Size loadSize;
-				float imageAspect = (float)img.Width / (float)img.Height;
-				float disp_aspect = (float)pictureBoxFloorImage.Width / (float)pictureBoxFloorImage.Height;
+				float imageAspect = (float)img.Width / img.Height;
+				float disp_aspect = (float)pictureBoxFloorImage.Width / pictureBoxFloorImage.Height;
 				// The image is fit inside the box with its aspect kept. A 1000x500 image in a
 				// 216x148 box has aspect 2 > 1.46, so it is scaled to 216x108 and centred by the
 				// Paint handler.
@@ -2525,7 +2519,7 @@ namespace DRATATIA
 									int b = stm.ReadByte();
 									int g = stm.ReadByte();
 									int r = stm.ReadByte();
-									int a = stm.ReadByte();
+									stm.ReadByte();
 									sub.SetPixel( x, y, Color.FromArgb(r, g, b));
 								}
 							}
@@ -2768,7 +2762,7 @@ namespace DRATATIA
 				// into lastPoint so slow drags still add up.
 				int steps = (int)(delta.Y/step);
 				point.Y = point.Y + (-delta.Y + steps*step);
-				decimal value = ctl.Value - (decimal)steps;
+				decimal value = ctl.Value - steps;
 				ctl.Value = Math.Min(Math.Max(ctl.Minimum, value) , ctl.Maximum);
 			}
 			lastPoint = point;
@@ -2833,9 +2827,9 @@ namespace DRATATIA
 				ctl.trackBarDiffuse.Value*0.01f,
 				IColor.FromColor( ctl.pictureBoxSpecular.BackColor),
 				ctl.trackBarSpecularPower.Value,
-				(float)(ctl.trackBarReflect.Value*0.01f),
-				(float)(ctl.trackBarRefract.Value*0.01f),
-				(float)(ctl.trackBarRefractIndex.Value*0.1f) );
+				ctl.trackBarReflect.Value*0.01f,
+				ctl.trackBarRefract.Value*0.01f,
+				ctl.trackBarRefractIndex.Value*0.1f );
 			bi.Dump();
 		}
 
